@@ -57,25 +57,28 @@ static struct
 } classes[MAX_CLASSES];
 static int class_count;
 
-/* The class name, for the socket's path and for look-ups (osu!'s is plain ASCII). */
-static void narrow_name(const uint16_t *w, char *out, size_t size)
+/* Narrows the class name into name (osu!'s is plain ASCII), for the socket's path,
+   and returns the window procedure of the class of that name, or NULL. */
+static WNDPROC find_class(const uint16_t *class_name, char name[64])
 {
     size_t n = 0;
-    for (; *w && n + 1 < size; w++)
-        out[n++] = *w < 0x80 ? (char)*w : '_';
-    out[n] = '\0';
+    for (; *class_name && n + 1 < 64; class_name++)
+        name[n++] = *class_name < 0x80 ? (char)*class_name : '_';
+    name[n] = '\0';
+    for (int i = 0; i < class_count; i++)
+        if (strcmp(classes[i].name, name) == 0)
+            return classes[i].proc;
+    return NULL;
 }
 
 uint16_t RegisterClassW(const WNDCLASSW *wc)
 {
     char name[64];
-    narrow_name(wc->lpszClassName, name, sizeof name);
-    for (int i = 0; i < class_count; i++)
-        if (strcmp(classes[i].name, name) == 0)
-        {
-            errno = ERROR_CLASS_ALREADY_EXISTS;
-            return 0;
-        }
+    if (find_class(wc->lpszClassName, name) != NULL)
+    {
+        errno = ERROR_CLASS_ALREADY_EXISTS;
+        return 0;
+    }
     if (class_count == MAX_CLASSES)
     {
         errno = ENOMEM;
@@ -114,11 +117,7 @@ void *CreateWindowExW(uint32_t exStyle, const uint16_t *className, const uint16_
     void *parent, void *menu, void *instance, void *param)
 {
     char name[64];
-    narrow_name(className, name, sizeof name);
-    WNDPROC proc = NULL;
-    for (int i = 0; i < class_count; i++)
-        if (strcmp(classes[i].name, name) == 0)
-            proc = classes[i].proc;
+    WNDPROC proc = find_class(className, name);
     if (proc == NULL)
     {
         errno = ERROR_CANNOT_FIND_WND_CLASS;
