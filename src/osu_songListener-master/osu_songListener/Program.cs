@@ -40,9 +40,17 @@ namespace osu_songListener
         public static void sendInfo(String message)
         {
             Socket mysocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            if (!mysocket.Connected)
-                mysocket.Connect(IPAddress.Parse("127.0.0.1"), 5764);
-            mysocket.Send(Encoding.UTF8.GetBytes(message));
+            try
+            {
+                if (!mysocket.Connected)
+                    mysocket.Connect(IPAddress.Parse("127.0.0.1"), 5764);
+                mysocket.Send(Encoding.UTF8.GetBytes(message));
+            }
+            catch (SocketException)
+            {
+                // No listener on the port: this message is lost, the program runs on
+                mysocket.Close();
+            }
         }
     }
 }
