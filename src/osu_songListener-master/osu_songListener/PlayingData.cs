@@ -18,7 +18,7 @@ namespace osu_Post
                 return "NoMap";
             if (userAction == "Listening")
                 return mapArtist + " - " + mapTitle;
-                return mapArtist + " - " + mapTitle + " [Playing on " + mapDiff + "]";
+            return mapArtist + " - " + mapTitle + " [Playing on " + mapDiff + "]";
         }
 
         public PlayingData()
@@ -60,7 +60,7 @@ namespace osu_Post
                     if (!c.Equals('\0'))
                         temp += c;
                 }
-                string[] split = (temp).Split('\\');
+                string[] split = temp.Split('\\');
                 isOnline = (int.Parse(split[2].Substring(1)) > 0);
                 userAction = split[3].Substring(1).Split(' ')[0];
                 mapArtist = split[5].Substring(1);
@@ -75,7 +75,7 @@ namespace osu_Post
         {
             try
             {
-                string[] split = (str).Split('\\');
+                string[] split = str.Split('\\');
                 isOnline = (int.Parse(split[2].Substring(1)) > 0);
                 userAction = split[3].Substring(1).Split(' ')[0];
                 mapArtist = split[5].Substring(1);
