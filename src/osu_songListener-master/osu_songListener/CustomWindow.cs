@@ -56,7 +56,7 @@ namespace osu_Post
                     // For dispose managed code (".NET" objects)
                 }
 
-                if (m_hwnd != System.IntPtr.Zero)
+                if (m_hwnd != IntPtr.Zero)
                 {
                     DestroyWindow(m_hwnd);
                     m_hwnd = IntPtr.Zero;
